@@ -1,0 +1,7 @@
+namespace Enums
+{
+    /// <summary>Defines the various types of custom groups</summary>
+    class TVCustomGroupType
+    {
+    }
+}
