@@ -369,7 +369,7 @@ namespace TValue6Engine2
                 if (MarshalManager.TVS_WorkspaceTagExists(tvDocument.DocumentHandle, ref tagName))
                     index = MarshalManager.TVS_SetTagWorkspace(tvDocument.DocumentHandle, ref tagName, ref value, true);
                 else
-                    index = MarshalManager.TVS_CreateTag(tvDocument.DocumentHandle, ref tagName, ref value);
+                    index = MarshalManager.TVS_SetTagWorkspace(tvDocument.DocumentHandle, ref tagName, ref value, true);
 
                 if (index != 0)
                     throw new Exception(string.Format("Workspace SetTag({0}) failed. Error code {1}", tagName, index));

@@ -69,7 +69,7 @@ namespace CustomEvents_Sample
             double interestRate = 4.5;
 
             var customGroupName = "Spousal Support Group";
-            var customGroupType = TVConstants.TVCustomGroupType.TV_CUSTOMGROUPTYPE_RECONCILIATION;
+            var customGroupType = TVConstants.TVCustomGroupType.LoanPayment;
             var customGroupIsDefault = true;
 
             // create the group that will hold our events
@@ -82,18 +82,18 @@ namespace CustomEvents_Sample
             int[] paymentEventIDs = new int[paymentEvents.Length];
             for (var idx = 0; idx < loanEvents.Length; idx++)
             {
-                tvDocument.CustomEvents.Add(loanEvents[idx], TVConstants.TVCustomEventBaseType.TV_CUSTOMEVENT_LOAN, true, customGroupID, out loanEventIDs[idx]);
+                tvDocument.CustomEvents.Add(loanEvents[idx], TVConstants.TVCustomEventBaseType.Loan, true, customGroupID, out loanEventIDs[idx]);
             }
 
             for (var idx = 0; idx < paymentEvents.Length; idx++)
             {
-                tvDocument.CustomEvents.Add(paymentEvents[idx], TVConstants.TVCustomEventBaseType.TV_CUSTOMEVENT_PAYMENT, false, customGroupID, out paymentEventIDs[idx]);
+                tvDocument.CustomEvents.Add(paymentEvents[idx], TVConstants.TVCustomEventBaseType.Payment, false, customGroupID, out paymentEventIDs[idx]);
             }
 
             // set our settings that are desired
-            tvDocument.SetComputeMethod(TVConstants.TVComputeMethod.TV_COMPUTEMETHOD_SOLVEFOR_LARGESTPAYMENT);
+            tvDocument.SetComputeMethod(TVConstants.TVComputeMethod.Normal);
 
-            tvDocument.CashFlowMatrix.SetPeriodAndRate(TVConstants.TVPeriod.TV_PERIOD_MONTHLY, interestRate/100.00);
+            tvDocument.CashFlowMatrix.SetPeriodAndRate(TVConstants.TVPeriod.Monthly, interestRate/100.00);
             tvDocument.SetLabel(label);
 
             // Initialize out values we will update in our rows
@@ -102,19 +102,19 @@ namespace CustomEvents_Sample
             // Plot our loan events
             calculatedRow = 1;
             tvDocument.CashFlowMatrix.AddLine();
-            tvDocument.CashFlowMatrix.SetEvent(calculatedRow, TVConstants.TVEventType.TV_EVENT_LOAN, loanEventIDs[0]);  
+            tvDocument.CashFlowMatrix.SetEvent(calculatedRow, TVConstants.TVEventType.Loan, loanEventIDs[0]);  
             tvDocument.CashFlowMatrix.SetStartDate(calculatedRow, TVDate.Create(divorceDate));
             tvDocument.CashFlowMatrix.SetAmount(calculatedRow, spousalSupportAmount);
             tvDocument.CashFlowMatrix.SetNumber(calculatedRow, spousalSupportNumber);
-            tvDocument.CashFlowMatrix.SetEventPeriod(calculatedRow, TVConstants.TVEventPeriod.TV_EVENTPERIOD_MONTHLY);
+            tvDocument.CashFlowMatrix.SetEventPeriod(calculatedRow, TVConstants.TVEventPeriod.Monthly);
    
             tvDocument.CashFlowMatrix.AddLine();
             calculatedRow++;
-            tvDocument.CashFlowMatrix.SetEvent(calculatedRow, TVConstants.TVEventType.TV_EVENT_LOAN, loanEventIDs[1]);
+            tvDocument.CashFlowMatrix.SetEvent(calculatedRow, TVConstants.TVEventType.Loan, loanEventIDs[1]);
             tvDocument.CashFlowMatrix.SetStartDate(calculatedRow, TVDate.Create(divorceDate));
             tvDocument.CashFlowMatrix.SetAmount(calculatedRow, childSupportAmount);
             tvDocument.CashFlowMatrix.SetNumber(calculatedRow, childSupportNumber);
-            tvDocument.CashFlowMatrix.SetEventPeriod(calculatedRow, TVConstants.TVEventPeriod.TV_EVENTPERIOD_MONTHLY);
+            tvDocument.CashFlowMatrix.SetEventPeriod(calculatedRow, TVConstants.TVEventPeriod.Monthly);
 
             // Now add payment for deadbeat, he has no idea how much he will owe when he starts to make payments
 
@@ -122,7 +122,7 @@ namespace CustomEvents_Sample
             calculatedRow++;
 
             DateTime date = divorceDate.AddMonths(spousalSupportNumber);
-            tvDocument.CashFlowMatrix.SetEvent(calculatedRow, TVConstants.TVEventType.TV_EVENT_PAYMENT, paymentEventIDs[0]);
+            tvDocument.CashFlowMatrix.SetEvent(calculatedRow, TVConstants.TVEventType.Payment, paymentEventIDs[0]);
             tvDocument.CashFlowMatrix.SetStartDate(calculatedRow, TVDate.Create(date));
             tvDocument.CashFlowMatrix.SetAmountUnknown(calculatedRow);     
             tvDocument.CashFlowMatrix.SetNumber(calculatedRow, 1);
@@ -158,7 +158,7 @@ namespace CustomEvents_Sample
             int leaseGroupID = 3;
 
             tvDocument.CustomGroups.Get(leaseGroupID,out string groupName, out TVConstants.TVCustomGroupType groupType, out bool groupIsDefault);
-            if (groupName == "Leases and Lease Payments" && groupType == TVConstants.TVCustomGroupType.TV_CUSTOMGROUPTYPE_LEASEGUIDE)
+            if (groupName == "Leases and Lease Payments" && groupType == TVConstants.TVCustomGroupType.LoanPayment)
             {
                 // get all the loan and payment events associated with the group id
                 // we will use the first item of each
@@ -186,9 +186,9 @@ namespace CustomEvents_Sample
                     var interestRate = 0.045; // use Monthly interest
 
                     // Set up out options
-                    tvDocument.SetComputeMethod(TVConstants.TVComputeMethod.TV_COMPUTEMETHOD_SOLVEFOR_LARGESTPAYMENT);
-                    tvDocument.SetYearLength(TVConstants.TVYearLength.TV_YEARLENGTH_365);
-                    tvDocument.CashFlowMatrix.SetPeriodAndRate(TVConstants.TVPeriod.TV_PERIOD_MONTHLY, interestRate); 
+                    tvDocument.SetComputeMethod(TVConstants.TVComputeMethod.Normal);
+                    tvDocument.SetYearLength(TVConstants.TVYearLength.Y365);
+                    tvDocument.CashFlowMatrix.SetPeriodAndRate(TVConstants.TVPeriod.Monthly, interestRate); 
 
                     // Initialize out values we will update in our rows
                     int calculatedRow;
@@ -196,7 +196,7 @@ namespace CustomEvents_Sample
                     // Plot our loan down payment event
                     calculatedRow = 1;
                     tvDocument.CashFlowMatrix.AddLine();
-                    tvDocument.CashFlowMatrix.SetEvent(calculatedRow, TVConstants.TVEventType.TV_EVENT_LOAN, loanEventID);
+                    tvDocument.CashFlowMatrix.SetEvent(calculatedRow, TVConstants.TVEventType.Loan, loanEventID);
                     tvDocument.CashFlowMatrix.SetStartDate(calculatedRow, TVDate.Create(loanDate));
                     tvDocument.CashFlowMatrix.SetAmount(calculatedRow, downPayment);
                     tvDocument.CashFlowMatrix.SetNumber(calculatedRow, 1);
@@ -206,36 +206,36 @@ namespace CustomEvents_Sample
                     {
                         tvDocument.CashFlowMatrix.AddLine();
                         calculatedRow++;
-                        tvDocument.CashFlowMatrix.SetEvent(calculatedRow, TVConstants.TVEventType.TV_EVENT_PAYMENT, paymentPaymentOnTimeID);
+                        tvDocument.CashFlowMatrix.SetEvent(calculatedRow, TVConstants.TVEventType.Payment, paymentPaymentOnTimeID);
                         tvDocument.CashFlowMatrix.SetStartDate(calculatedRow, TVDate.Create(loanDate));
                         tvDocument.CashFlowMatrix.SetAmountUnknown(calculatedRow);
                         tvDocument.CashFlowMatrix.SetUnknownWeight(calculatedRow, paymentsInAdvance);
                         tvDocument.CashFlowMatrix.SetNumber(calculatedRow, 1);
-                        tvDocument.CashFlowMatrix.SetEventPeriod(calculatedRow, TVConstants.TVEventPeriod.TV_EVENTPERIOD_MONTHLY);
+                        tvDocument.CashFlowMatrix.SetEventPeriod(calculatedRow, TVConstants.TVEventPeriod.Monthly);
                     }
 
                     // add the number of monthly payments required to payoff the lease
                     // we will add our residual value at the end
                     tvDocument.CashFlowMatrix.AddLine();
                     calculatedRow++;
-                    tvDocument.CashFlowMatrix.SetEvent(calculatedRow, TVConstants.TVEventType.TV_EVENT_PAYMENT, paymentPaymentOnTimeID);
+                    tvDocument.CashFlowMatrix.SetEvent(calculatedRow, TVConstants.TVEventType.Payment, paymentPaymentOnTimeID);
                     loanDate = loanDate.AddMonths(1);
                     tvDocument.CashFlowMatrix.SetStartDate(calculatedRow, TVDate.Create(loanDate));
                     tvDocument.CashFlowMatrix.SetAmountUnknown(calculatedRow);
                     tvDocument.CashFlowMatrix.SetNumber(calculatedRow, numberOfMonthlyPayments-paymentsInAdvance);
-                    tvDocument.CashFlowMatrix.SetEventPeriod(calculatedRow, TVConstants.TVEventPeriod.TV_EVENTPERIOD_MONTHLY);
+                    tvDocument.CashFlowMatrix.SetEventPeriod(calculatedRow, TVConstants.TVEventPeriod.Monthly);
 
                     // Now add residual value.  Use 0 if no residual value
                     if (residualValue > 0)
                     {
                         tvDocument.CashFlowMatrix.AddLine();
                         calculatedRow++;
-                        tvDocument.CashFlowMatrix.SetEvent(calculatedRow, TVConstants.TVEventType.TV_EVENT_PAYMENT, paymentResidualValueID);
+                        tvDocument.CashFlowMatrix.SetEvent(calculatedRow, TVConstants.TVEventType.Payment, paymentResidualValueID);
                         loanDate = loanDate.AddMonths(numberOfMonthlyPayments - paymentsInAdvance + 1);
                         tvDocument.CashFlowMatrix.SetStartDate(calculatedRow, TVDate.Create(loanDate));
                         tvDocument.CashFlowMatrix.SetAmount(calculatedRow, residualValue);
                         tvDocument.CashFlowMatrix.SetNumber(calculatedRow, 1);
-                        tvDocument.CashFlowMatrix.SetEventPeriod(calculatedRow, TVConstants.TVEventPeriod.TV_EVENTPERIOD_MONTHLY);
+                        tvDocument.CashFlowMatrix.SetEventPeriod(calculatedRow, TVConstants.TVEventPeriod.Monthly);
                     }
 
                     tvDocument.Solve();

@@ -278,5 +278,26 @@ namespace Enums
         TVW_ERR_PRINCIPALFIRST_ONLY_IN_USRULE = 2009,
         TVW_ERR_SAVING_OLDVERSION = 2010,
         TVW_ERR_SPECIALSERIESTYPE_MONTHLYSKIP_REQUIRES_MONTHLY_PMTS = 2011,
+
+        // Names used by MarshalManager
+        NOERROR = 0,
+        BAD_PARAMETER = 5,
+        REQUIRED_VALUE_MISSING = 18, // no loan or no payment: the APR is undefined
+        NOTHING_TO_AMORT = 153,
+        CUSTOM_EVENT_NOT_FOUND = 180,
+        CUSTOM_EVENTGROUP_LIMIT = 185,
+        CUSTOM_EVENT_LOCKED = 188,
+        INVALID_EVENT_GROUP = 151,
+        WS_MISSING_TAG = 201,
+        DATE_OUT_OF_RANGE = 2001,
+        NO_UNKNOWN_TO_CHANGE = 2005,
+        USER_CANCELLED_EVENT = 2101,
+        BAD_DATE = 2102,
+        DIVIDE_BY_ZERO = 2103,
+        NO_PAYMENTS = 2104, // no more amortization lines
+        AMOUNT_ALREADY_PAID = 2105,
+        INVALID_VALUE = 2106,
+        WS_INVALID_TAG = 2107,
+        WS_INVALID_TAG_VALUE = 2108,
     }
 }

@@ -50,34 +50,34 @@ namespace TValue6Engine2
 
             myResult = MarshalManager.Amort_GetData(this.ParentDocument.DocumentHandle, ref cashFlowTotalsPositiveSize, out this.positiveCashFlowTotals, ref cashFlowTotalsNegativeSize, out this.negativeCashFlowTotals, out eventID, out int binCustomEventBaseType, out sequenceNumber, out dt, out rtpT, out memo, out mask, out dataSize, ref data[0]);
 
-            if (myResult == (int)TVConstants.TVStatusCode.NoError)
+            if (myResult == (int)Enums.TVError.NOERROR)
             {
                 amortizationLineType = (TVConstants.TVCustomEventBaseType)binCustomEventBaseType;
 
-                date = TValue6Engine2.Conversion.TVSDate_To_DateTime(dt);
+                date = Conversion.TVSDate_To_DateTime(dt);
                 double computationRate;
                 MarshalManager.Rate_VP(this.ParentDocument.DocumentHandle, ref rtpT, out computationRate, out tp);
 
-                rate = TValue6Engine2.Conversion.GetPercentValue(computationRate);
+                rate = Conversion.GetPercentValue(computationRate);
                 eventRateCompounding = Conversion.TVSPeriod_To_TVPeriod(tp);
 
-                interestAccrued = Conversion.GetCurrencyValue(data[(int)TVConstants.TVAmortLineValueIndex.AmortLineValueAccrued], false);
+                interestAccrued = Conversion.GetCurrencyValue(data[(int)Enums.TVAmortizationDataTypes.InterestAccrued], false);
 
-                interestPaid = Conversion.GetCurrencyValue(data[(int)TVConstants.TVAmortLineValueIndex.AmortLineValueInterestPaid], false);
+                interestPaid = Conversion.GetCurrencyValue(data[(int)Enums.TVAmortizationDataTypes.InterestPaid], false);
                                
-                principalPaid = Conversion.GetCurrencyValue(data[(int)TVConstants.TVAmortLineValueIndex.AmortLineValuePrincipalPaid], false);
+                principalPaid = Conversion.GetCurrencyValue(data[(int)Enums.TVAmortizationDataTypes.PrincipalPaid], false);
 
-                balanceDueInterest = Conversion.GetCurrencyValue(data[(int)TVConstants.TVAmortLineValueIndex.AmortLineValueBalanceDueInterest], false);//BalanceDueInterest
+                balanceDueInterest = Conversion.GetCurrencyValue(data[(int)Enums.TVAmortizationDataTypes.UnpaidInterestBalance], false);//BalanceDueInterest
 
-                balanceDuePrincipal = Conversion.GetCurrencyValue(data[(int)TVConstants.TVAmortLineValueIndex.AmortLineValueBalanceDuePrincipal], false);
+                balanceDuePrincipal = Conversion.GetCurrencyValue(data[(int)Enums.TVAmortizationDataTypes.PrincipalBalance], false);
 
-                balanceDueTotal = Conversion.GetCurrencyValue(data[(int)TVConstants.TVAmortLineValueIndex.AmortLineValueBalanceDueTotal], false);//BalanceDueTotal
+                balanceDueTotal = Conversion.GetCurrencyValue(data[(int)Enums.TVAmortizationDataTypes.BalanceDueTotal], false);//BalanceDueTotal
 
-                netChange = Conversion.GetCurrencyValue(-data[(int)TVConstants.TVAmortLineValueIndex.AmortLineValueNetChange], false);
+                netChange = Conversion.GetCurrencyValue(-data[(int)Enums.TVAmortizationDataTypes.NetChange], false);
 
-                positiveCashFlowSum = Conversion.GetCurrencyValue(data[(int)TVConstants.TVAmortLineValueIndex.AmortLineValuePositiveCashFlowSum], false);
+                positiveCashFlowSum = Conversion.GetCurrencyValue(data[(int)Enums.TVAmortizationDataTypes.PositiveCashFlowAmount], false);
 
-                negativeCashFlowSum = Conversion.GetCurrencyValue(data[(int)TVConstants.TVAmortLineValueIndex.AmortLineValueNegativeCashFlowSum], false);
+                negativeCashFlowSum = Conversion.GetCurrencyValue(data[(int)Enums.TVAmortizationDataTypes.NegativeCashFlowAmount], false);
             }
             return myResult;
         }

@@ -300,7 +300,7 @@ namespace TValue6Engine2
             SetLineNumber(lineNumber);
             int eventVal;
             MarshalManager.CFM_GetEventEx(DocumentHandle, out eventVal);
-            eventID = 0;
+            eventID = eventVal;
 
             TVConstants.TVEventType eventType;
             switch (eventVal)
@@ -608,7 +608,7 @@ namespace TValue6Engine2
         {
             SetLineNumber(lineNumber);
             MarshalManager.CFM_GetEOM(DocumentHandle, out tvDateLock);
-            return (tvDateLock == TVConstants.TVDateLock.DateLock_Off) ? false : true;
+            return (tvDateLock == TVConstants.TVDateLock.DateLock_Actual) ? false : true;
         }
 
         public void GetBalance(int tvDate, out double principal, out double interest)

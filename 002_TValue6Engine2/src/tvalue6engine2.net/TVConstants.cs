@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Collections.Generic;
-using TValue6Engine2.TSNewLineOfWork;
 
 namespace TValue6Engine2 {
 	//The C# way of doing enums is strange.  I liked the way it is done in Java better, it is not confusing.
@@ -431,6 +430,10 @@ namespace TValue6Engine2 {
 			[Description("None")]              None              = 0,
 			[Description("LoanPayment")]       LoanPayment       = 1,
 			[Description("DepositWithdrawal")] DepositWithdrawal = 2,
+		}
+
+		public enum TVFileSource {
+			TV_FILESOURCE_TVALUE_REV6 = 6,
 		}
 
 		//NOTE: also been used for function Form3_LoanInf_EventRounding in TVTranslatedFunctions.Multiple.cs

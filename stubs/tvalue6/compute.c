@@ -1,0 +1,1 @@
+#include "tvalue6.h"
