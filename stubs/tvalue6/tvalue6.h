@@ -101,6 +101,7 @@ typedef struct {
     int prepaidDays;
     int amountUnknown, numberUnknown, rateUnknown;
     double weight;
+    int solved;                 /* the last Solve found this line's unknown */
 } Line;
 
 typedef struct {
