@@ -674,7 +674,6 @@ static void document_free(int index)
     Document *doc = documents[index];
     tags_free(&doc->tags);
     free(doc->lines);
-    free(doc->solvedLines);
     free(doc);
     documents[index] = NULL;
 }

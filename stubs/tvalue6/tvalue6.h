@@ -141,8 +141,6 @@ typedef struct {
     char label[MAX_LABEL];
     int computeMethod, yearLength, dateCounting, canadianBasis, canadianOddDays, wholeAmounts;
     int solvedKind;             /* the unknown kind that Solve found, for RestoreUnknown */
-    int *solvedLines;           /* solvedKind's lines, solvedCount of them */
-    int solvedCount;
     int amortNext;              /* next Amort_GetData line */
     Tag *tags;
     char lastError[512];
