@@ -17,7 +17,6 @@
  *    not the maker's .tv6 format (file.c).
  * It holds no licence: GetExpirationDate always refuses (TVS_ERR_KEYFILE_MISSING).
  */
-#include <ctype.h>
 #include <stddef.h>
 #include <math.h>
 #include <stdio.h>
