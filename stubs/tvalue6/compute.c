@@ -236,18 +236,14 @@ static int solve_number(Document *doc, Line *lines, int n)
 static int solve_rate(Document *doc, Line *lines, int n)
 {
     int end;
-    double low = 0.0, high = 0.0, fLow, fHigh;
+    double low = 0.0, high = 0.0, fLow, fHigh, fZero;
     lines[n].rate.rate = 0.0;
-    fLow = fHigh = final_balance(doc, lines, doc->lineCount, &end);
+    fLow = fHigh = fZero = final_balance(doc, lines, doc->lineCount, &end);
+    /* up from 0 to 10 by 0.01, then down from 0 to -0.99 */
     for (int step = 1; step <= 1100 && fLow * fHigh > 0.0 ; step++) {
-        low = high;
-        fLow = fHigh;
+        low = step == 1001 ? 0.0 : high;
+        fLow = step == 1001 ? fZero : fHigh;
         high = step <= 1000 ? step * 0.01 : -(step - 1000) * 0.0099;
-        if (step == 1001) {
-            low = 0.0;
-            lines[n].rate.rate = 0.0;
-            fLow = final_balance(doc, lines, doc->lineCount, &end);
-        }
         lines[n].rate.rate = high;
         fHigh = final_balance(doc, lines, doc->lineCount, &end);
     }
@@ -274,34 +270,28 @@ int CFM_Solve(int h)
     Document *doc = doc_get(h);
     if (!doc)
         return ERR_BAD_HANDLE;
+    /* the copy's solved marks the unknown amounts; found is the unknown number's or rate's line */
     int amounts = 0, numbers = 0, rates = 0, found = -1;
-    for (int i = 0; i < doc->lineCount; i++) {
-        Line *line = &doc->lines[i];
-        int baseType = line_base_type(doc, line);
-        if (i > 0 && baseType == 0)
-            continue;
-        if (line->amountUnknown && i > 0 && baseType != BASE_RATE_CHANGE)
-            amounts++;
-        if (line->numberUnknown && i > 0 && baseType != BASE_RATE_CHANGE)
-            numbers++, found = i;
-        if (line->rateUnknown && (i == 0 || baseType == BASE_RATE_CHANGE))
-            rates++, found = i;
-    }
-    int kinds = (amounts > 0) + (numbers > 0) + (rates > 0);
-    if (kinds == 0)
-        return doc_fail(doc, "CFM_Solve", ERR_COMP_NO_UNKNOWNS);
-    if (kinds > 1 || numbers > 1 || rates > 1)
-        return doc_fail(doc, "CFM_Solve", ERR_COMP_TOO_MANY);
-
-    int kind = amounts ? UNKNOWN_AMOUNT : numbers ? UNKNOWN_NUMBER : UNKNOWN_RATE;
     Line *lines = lines_copy(doc);
     for (int i = 0; i < doc->lineCount; i++) {
         Line *line = &lines[i];
-        line->solved = kind == UNKNOWN_AMOUNT ? line->amountUnknown && i > 0 && line_base_type(doc, line) != 0
-                                              && line_base_type(doc, line) != BASE_RATE_CHANGE : i == found;
+        int baseType = line_base_type(doc, line);
+        int eventLine = i > 0 && baseType != 0 && baseType != BASE_RATE_CHANGE;
+        line->solved = line->amountUnknown && eventLine;
+        amounts += line->solved;
+        if (line->numberUnknown && eventLine)
+            numbers++, found = i;
+        if (line->rateUnknown && (i == 0 || baseType == BASE_RATE_CHANGE))
+            rates++, found = i;
         line->amountUnknown = line->numberUnknown = line->rateUnknown = TV_FALSE;
     }
-    int result = kind == UNKNOWN_AMOUNT ? solve_amounts(doc, lines)
+    int kinds = (amounts > 0) + (numbers > 0) + (rates > 0);
+    int kind = amounts ? UNKNOWN_AMOUNT : numbers ? UNKNOWN_NUMBER : UNKNOWN_RATE;
+    for (int i = 0; i < doc->lineCount && kind != UNKNOWN_AMOUNT; i++)
+        lines[i].solved = i == found;
+    int result = kinds == 0 ? ERR_COMP_NO_UNKNOWNS
+               : kinds > 1 || numbers > 1 || rates > 1 ? ERR_COMP_TOO_MANY
+               : kind == UNKNOWN_AMOUNT ? solve_amounts(doc, lines)
                : kind == UNKNOWN_NUMBER ? solve_number(doc, lines, found) : solve_rate(doc, lines, found);
     if (result != NOERROR) {
         free(lines);

@@ -431,12 +431,11 @@ static int get_items(const Json *obj, const char *key, int n, const Json **items
 
 static int parse_date(const char *s, int *days)
 {
-    int y, m, d, n = 0, y2, m2, d2;
-    if (strlen(s) != 10 || sscanf(s, "%4d-%2d-%2d%n", &y, &m, &d, &n) != 3 || n != 10 || y < 1)
+    int y, m, d, n = 0;
+    if (strlen(s) != 10 || sscanf(s, "%4d-%2d-%2d%n", &y, &m, &d, &n) != 3 || n != 10 || !date_valid(y, m, d))
         return 0;
     *days = date_from_ymd(y, m, d);
-    date_to_ymd(*days, &y2, &m2, &d2);
-    return y == y2 && m == m2 && d == d2;
+    return 1;
 }
 
 static int read_group(const Json *j, void *item)
@@ -466,10 +465,11 @@ static int read_line(const Json *j, void *item)
         && get_text(j, "Date", date, sizeof(date)) && parse_date(date, &l->date)
         && json_double(member(j, "Amount"), &l->amount)
         && get_int(j, "Number", 0, MAX_OCCURRENCES, &l->number)
-        && get_items(j, "Period", 2, period) && json_int(period[0], PERIOD_NONE, PERIOD_EXACT, &l->period.type)
-        && json_int(period[1], 0, 366, &l->period.len)
+        && get_items(j, "Period", 2, period) && json_int(period[0], INT_MIN, INT_MAX, &l->period.type)
+        && json_int(period[1], INT_MIN, INT_MAX, &l->period.len) && period_valid(l->period)
         && get_items(j, "Rate", 3, rate) && json_double(rate[0], &l->rate.rate)
-        && json_int(rate[1], PERIOD_NONE, PERIOD_EXACT, &l->rate.period.type) && json_int(rate[2], 0, 366, &l->rate.period.len)
+        && json_int(rate[1], INT_MIN, INT_MAX, &l->rate.period.type) && json_int(rate[2], INT_MIN, INT_MAX, &l->rate.period.len)
+        && period_valid(l->rate.period)
         && get_text(j, "Memo", l->memo, MAX_MEMO)
         && get_int(j, "Series", 0, 9, &l->series)
         && get_items(j, "SeriesData", 3, series) && json_double(series[0], &l->seriesData[0])

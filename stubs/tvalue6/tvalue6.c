@@ -145,7 +145,7 @@ void date_to_ymd(int days, int *y, int *m, int *d)
     *y = (int)(yoe + era * 400 + (*m <= 2));
 }
 
-static int date_valid(int y, int m, int d)
+int date_valid(int y, int m, int d)
 {
     return y >= 1 && y <= 9999 && m >= 1 && m <= 12 && d >= 1 && d <= days_in_month(y, m);
 }
@@ -195,7 +195,7 @@ int Date_MDY(TVSDate *dt, int *m, int *d, int *y)
 
 /* ---------------------------------------------------------------- periods and rates */
 
-static int period_valid(TVSPeriod p)
+int period_valid(TVSPeriod p)
 {
     return p.type >= PERIOD_NONE && p.type <= PERIOD_EXACT && p.len >= 0 && p.len <= 366;
 }

@@ -158,6 +158,8 @@ Group *group_find(Workspace *ws, int id);
 Group *group_find_name(Workspace *ws, const char *name);
 int event_add(Workspace *ws, const char *name, int baseType, int showName, int editable, int groupId, int *id);
 int group_add(Workspace *ws, const char *name, int type, int include, int editable, int *id);
+int date_valid(int y, int m, int d);
+int period_valid(TVSPeriod p);
 int date_from_ymd(int y, int m, int d);
 void date_to_ymd(int days, int *y, int *m, int *d);
 int date_occurrence(int start, TVSPeriod period, int k);
