@@ -109,7 +109,8 @@ namespace TValue6Engine2.Tests
             cfm.AddLine();
 
             cfm.SetEvent(1, TVConstants.TVEventType.Loan, 1);
-            cfm.SetEvent(1, TVConstants.TVEventType.Payment, 1);
+            Assert.Throws<Exception>(() => cfm.SetEvent(1, TVConstants.TVEventType.Payment, 1));
+            Assert.Throws<Exception>(() => cfm.SetEvent(1, TVConstants.TVEventType.Lease, 20));
             Assert.Equal(TVConstants.TVEventType.Loan, cfm.GetEvent(1, out int eventId));
             Assert.Equal(1, eventId);
             Assert.Throws<Exception>(() => cfm.SetAmount(cfm.NumberOfLines + 1, 100.0));

@@ -386,6 +386,11 @@ namespace TValue6Engine2
                 SetLineNumber(lineNumber);
                 returnValue = MarshalManager.CFM_SetEventEx(DocumentHandle, eventID);
             }
+
+            if (returnValue != 0)
+            {
+                throw new Exception(string.Format("SetEvent error. Line={0}, EventID={1}, ReturnValue={2}", lineNumber, eventID, returnValue));
+            }
         }
 
         public int GetStartDate(int lineNumber)
