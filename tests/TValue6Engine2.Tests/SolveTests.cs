@@ -117,10 +117,10 @@ namespace TValue6Engine2.Tests
             document.Solve();
             double payment = lines.GetAmount(2);
             Assert.Equal(8884.88, payment, 6);
-            lines.GetRoundingAmount(out double rounding, out int roundingDate, out bool isShowRounding);
+            Assert.True(lines.GetRoundingAmount(out double rounding, out int roundingDate, out bool isShowRounding));
             Assert.NotEqual(0.0, rounding);
 
-            lines.ApplyRoundingAmount(TVConstants.TVRoundingType.LastPayment, 0, TVConstants.TVSpecificLineAdjust.AllAmounts);
+            Assert.True(lines.ApplyRoundingAmount(TVConstants.TVRoundingType.LastPayment, 0, TVConstants.TVSpecificLineAdjust.AllAmounts));
             Assert.Equal(3, lines.NumberOfLines);
             Assert.Equal(11, lines.GetNumber(2));
             Assert.Equal(new DateTime(2025, 1, 1), TVDate.ToDateTime(lines.GetStartDate(3)));

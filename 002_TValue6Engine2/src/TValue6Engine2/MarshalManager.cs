@@ -540,7 +540,7 @@ internal class MarshalManager
         int result = UnsafeNativeMethods.Unmanaged_CFM_GetRoundingAmount(cfmHandle, out roundingAmount, out roundingDate, out tmpShowRounding);
         isShowRounding = (tmpShowRounding == TVConstant.TRUE);
         CheckRetVal("CFM_GetRoundingAmount", result);
-        return result == TVConstant.TRUE;
+        return result == (int)TVError.NOERROR;
     }
 
 
@@ -548,7 +548,7 @@ internal class MarshalManager
     {
         int result = UnsafeNativeMethods.Unmanaged_CFM_ApplyRoundingAmount(cfmHandle, nTypeofAdjustment, nSpecificLine, nWhereToApply);
         CheckRetVal("CFM_ApplyRoundingAmount", result);
-        return result == TVConstant.TRUE;
+        return result == (int)TVError.NOERROR;
     }
 
 
