@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
 using TValue6Engine2;
 using Xunit;
@@ -26,6 +27,17 @@ namespace TValue6Engine2.Tests
             Assert.Equal(6.17, Conversion.GetPercentValue(0.0617));
             // value*100 has 15 integer digits: rounded to 14 significant figures.
             Assert.Equal(123456789012350.0, Conversion.GetPercentValue(1234567890123.4567));
+            // The digits before the decimal point are counted alike where the decimal separator is a comma.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("") { NumberFormat = { NumberDecimalSeparator = "," } };
+            try
+            {
+                Assert.Equal(1.23456789, Conversion.TruncateDouble(1.23456789, 8));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
 
             RoundTrip(TVConstants.TVComputeMethodSupport.GetAllEnums(), TVConstants.TVComputeMethodSupport.EnumToString, TVConstants.TVComputeMethodSupport.StringToEnum);
             RoundTrip(TVConstants.TVYearLengthSupport.GetAllEnums(), TVConstants.TVYearLengthSupport.EnumToString, TVConstants.TVYearLengthSupport.StringToEnum);

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace TValue6Engine2
 {
@@ -41,7 +42,7 @@ namespace TValue6Engine2
             //      if numDigits = 0.
             #endregion
 
-            string[] split = value.ToString().Split(new Char[] { '.' });
+            string[] split = value.ToString(CultureInfo.InvariantCulture).Split(new Char[] { '.' });
 
             int maxDigits = 14 - split[0].Length;
 
@@ -81,7 +82,7 @@ namespace TValue6Engine2
 
             // If the value has too many significant digits, round it
             int maxDigit = Global.MAX_PERCENT_DIGITS_AFTER_DECIMAL;
-            string[] split = value.ToString().Split(new Char[] { '.' });
+            string[] split = value.ToString(CultureInfo.InvariantCulture).Split(new Char[] { '.' });
             int maxDigits = Global.SIGNIFICANT_DIGITS - split[0].Length;
             if (maxDigit > maxDigits)
                 maxDigit = maxDigits;
