@@ -394,7 +394,7 @@ namespace TValue6Engine2
         [DllImport(dllPath, CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Ansi, EntryPoint = "CFM_SetSeriesData")]
         internal static extern int Unmanaged_CFM_SetSeriesData(int cfmHandle, double data1, double data2, double data3);
 
-        [DllImport(dllPath, CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Ansi, EntryPoint = "CFM_SetSeriesData")]
+        [DllImport(dllPath, CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Ansi, EntryPoint = "CFM_SetUserEvents")]
         internal static extern int Unmanaged_CFM_SetSeriesData(int cfmHandle, [MarshalAs(UnmanagedType.LPStr)] StringBuilder pUsrLoan,
                                                                [MarshalAs(UnmanagedType.LPStr)] StringBuilder pUsrPmnt,
                                                                [MarshalAs(UnmanagedType.LPStr)] StringBuilder pUsrDep,
