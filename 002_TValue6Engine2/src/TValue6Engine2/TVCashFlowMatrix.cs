@@ -95,7 +95,7 @@ namespace TValue6Engine2
 
         internal void DeleteAllLinesExceptZero()
         {
-            for (int i = 1; i < NumberOfLines; i++)
+            for (int i = NumberOfLines; i > 0; i--)
             {
                 MarshalManager.CFM_Delete(DocumentHandle, 1);
             }
