@@ -556,7 +556,7 @@ namespace TValue6Engine2
                 decade = rel << 16;
                 if (millenium + century + decade + build < TVALUE6_VERSION)
                 {
-                    message = String.Format("TValue6.dll has bad version number. Current version={0}.{1}.{2}.{3}", millenium, century, decade, build);
+                    message = String.Format("TValue6.dll has bad version number. Current version={0}.{1}.{2}.{3}", major, minor, rel, build);
                     _Logging.Log(message);
                     throw new Exception(message);
                 }

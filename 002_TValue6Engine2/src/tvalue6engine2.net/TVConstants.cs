@@ -465,7 +465,7 @@ namespace TValue6Engine2 {
 
 		// same as TVRoundingType, except with -1 = none
 		public enum TVRoundingType { 
-            None                       = -1,
+            [Description("None")]                        None                       = -1,
             [Description("Last Payment")]                LastPayment                = 0,
             [Description("First Loan")]                  FirstLoan                  = 1,
             [Description("Balloon Add New Payment")]     BalloonAddNewPayment       = 2,
