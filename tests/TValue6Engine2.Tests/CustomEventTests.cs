@@ -29,6 +29,12 @@ namespace TValue6Engine2.Tests
             doc.CustomEvents.Delete(paymentId);
             doc.CustomEvents.List(groupId, ref loans, ref payments);
             Assert.Empty(payments);
+            for (int i = 2; i <= 6; i++)
+            {
+                doc.CustomEvents.Add("Support Due " + i, TVConstants.TVCustomEventBaseType.Loan, true, groupId, out _);
+            }
+            doc.CustomEvents.List(groupId, ref loans, ref payments);
+            Assert.Equal(6, loans.Length);
             doc.CustomGroups.Delete(groupId);
             doc.CustomGroups.List(ref groups);
             Assert.Equal(new[] { 1, 2, 3, 4, 5, 6 }, groups);

@@ -832,8 +832,8 @@ internal class MarshalManager
 
     internal static int CFM_CustomEvent_List(int cfm_handle, int nGroupID, ref int[] aLoanEvents, ref int[] aPaymentEvents)
     {
-        int nLoanEvents = 5;
-        int nPayEvents = 5;
+        int nLoanEvents = Global.MAX_CUST_EVENTS;
+        int nPayEvents = Global.MAX_CUST_EVENTS;
         Array.Resize(ref aLoanEvents, nLoanEvents);
         Array.Resize(ref aPaymentEvents, nPayEvents);
 
