@@ -2,7 +2,7 @@
  * tvalue6.c - STAND-IN for the maker's native TValue 6 engine (tvalue6.dll).
  *
  * The real engine can't be had here. This shared library gives the C# wrapper
- * (002_TValue6Engine2) the entry points that MarshalManager.cs calls, with the
+ * (TValue6Engine2) the entry points that MarshalManager.cs calls, with the
  * argument layouts that UnsafeNativeMethods.cs declares, and returns the codes of
  * Enums.TVError. It does plain but real work, computed from its input:
  *  - workspaces with their custom groups and events (seeded with the default

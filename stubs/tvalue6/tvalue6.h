@@ -2,7 +2,7 @@
  * tvalue6.h - shared declarations of the tvalue6 engine stand-in.
  *
  * STAND-IN: the maker's native TValue 6 engine (tvalue6.dll) can't be had here.
- * This library replaces it for the C# wrapper (002_TValue6Engine2), written from
+ * This library replaces it for the C# wrapper (TValue6Engine2), written from
  * the wrapper's callers in MarshalManager.cs and UnsafeNativeMethods.cs.
  * See tvalue6.c for what it does and does not do.
  */
