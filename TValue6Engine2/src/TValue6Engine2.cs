@@ -549,8 +549,8 @@ namespace TValue6Engine2
 
             try
             {
-                TValue6Engine2 tV0 = new TValue6Engine2();
-                tV0.Version(out major, out minor, out rel, out build);
+                TValue6Engine2 engine = new TValue6Engine2();
+                engine.Version(out major, out minor, out rel, out build);
                 millenium = major << 24;
                 century = minor << 20;
                 decade = rel << 16;

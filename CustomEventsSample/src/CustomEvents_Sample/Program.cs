@@ -20,10 +20,10 @@ namespace CustomEvents_Sample
 
         static void Main()
         {
-            long mTVWorkspaceHandle = 1;
+            long customerId = 1;
 
             // create the workspace
-            var tvWorkspace = new TVWorkspace(mTVWorkspaceHandle);
+            var tvWorkspace = new TVWorkspace(customerId);
 
             // Print all of the current groups
             ShowAllGroups(tvWorkspace);

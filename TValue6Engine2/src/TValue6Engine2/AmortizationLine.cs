@@ -42,13 +42,13 @@ namespace TValue6Engine2
             int myResult;
 
             TypeDefinitions.TVSDate dt;
-            TypeDefinitions.TVSRate rtpT;
-            TypeDefinitions.TVSPeriod tp;
+            TypeDefinitions.TVSRate tvsRate;
+            TypeDefinitions.TVSPeriod tvsPeriod;
 
             int cashFlowTotalsPositiveSize = Global.MAX_CUST_EVENTS;
             int cashFlowTotalsNegativeSize = Global.MAX_CUST_EVENTS;
 
-            myResult = MarshalManager.Amort_GetData(this.ParentDocument.DocumentHandle, ref cashFlowTotalsPositiveSize, out this.positiveCashFlowTotals, ref cashFlowTotalsNegativeSize, out this.negativeCashFlowTotals, out eventID, out int binCustomEventBaseType, out sequenceNumber, out dt, out rtpT, out memo, out mask, out dataSize, ref data[0]);
+            myResult = MarshalManager.Amort_GetData(this.ParentDocument.DocumentHandle, ref cashFlowTotalsPositiveSize, out this.positiveCashFlowTotals, ref cashFlowTotalsNegativeSize, out this.negativeCashFlowTotals, out eventID, out int binCustomEventBaseType, out sequenceNumber, out dt, out tvsRate, out memo, out mask, out dataSize, ref data[0]);
 
             if (myResult == (int)Enums.TVError.NOERROR)
             {
@@ -56,10 +56,10 @@ namespace TValue6Engine2
 
                 date = Conversion.TVSDate_To_DateTime(dt);
                 double computationRate;
-                MarshalManager.Rate_VP(this.ParentDocument.DocumentHandle, ref rtpT, out computationRate, out tp);
+                MarshalManager.Rate_VP(this.ParentDocument.DocumentHandle, ref tvsRate, out computationRate, out tvsPeriod);
 
                 rate = Conversion.GetPercentValue(computationRate);
-                eventRateCompounding = Conversion.TVSPeriod_To_TVPeriod(tp);
+                eventRateCompounding = Conversion.TVSPeriod_To_TVPeriod(tvsPeriod);
 
                 interestAccrued = Conversion.GetCurrencyValue(data[(int)Enums.TVAmortizationDataTypes.InterestAccrued], false);
 

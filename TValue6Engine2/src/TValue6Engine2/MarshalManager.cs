@@ -717,14 +717,14 @@ internal class MarshalManager
         return result;
     }
 
-    internal static int CFM_SetSeriesData(int cfmHandle, ref string pUsrLoan, ref string pUsrPmnt, ref string pUsrDep, ref string pUsrWith)
+    internal static int CFM_SetUserEvents(int cfmHandle, ref string pUsrLoan, ref string pUsrPmnt, ref string pUsrDep, ref string pUsrWith)
     {
         StringBuilder strBuilderUsrLoan = new StringBuilder(pUsrLoan);
         StringBuilder strBuilderUsrPmnt = new StringBuilder(pUsrPmnt);
         StringBuilder strBuilderUsrDep = new StringBuilder(pUsrDep);
         StringBuilder strBuilderUsrWith = new StringBuilder(pUsrWith);
-        int result = UnsafeNativeMethods.Unmanaged_CFM_SetSeriesData(cfmHandle, strBuilderUsrLoan, strBuilderUsrPmnt, strBuilderUsrDep, strBuilderUsrWith);
-        CheckRetVal("CFM_SetSeriesData", result);
+        int result = UnsafeNativeMethods.Unmanaged_CFM_SetUserEvents(cfmHandle, strBuilderUsrLoan, strBuilderUsrPmnt, strBuilderUsrDep, strBuilderUsrWith);
+        CheckRetVal("CFM_SetUserEvents", result);
         return result;
     }
 
@@ -877,12 +877,12 @@ internal class MarshalManager
     internal static int CFM_CustomEventGroup_Get(int cfm_handle, int groupID, out string groupName,
         out TVConstants.TVCustomGroupType groupType, out bool include, out bool isEditable)
     {
-        int resInclude, resIsimportable, resGroupType;
+        int resInclude, resIsEditable, resGroupType;
         StringBuilder sbGroupName = new StringBuilder(32);
         int result = UnsafeNativeMethods.Unmanaged_CustomEventGroup_Get(cfm_handle, groupID, ref sbGroupName,
-            out resGroupType, out resInclude, out resIsimportable);
+            out resGroupType, out resInclude, out resIsEditable);
         include = (resInclude == TVConstant.TRUE);
-        isEditable = (resIsimportable == TVConstant.TRUE);
+        isEditable = (resIsEditable == TVConstant.TRUE);
         groupName = sbGroupName.ToString();
         groupType = (TVConstants.TVCustomGroupType)resGroupType;
         if (result != (int)TVError.INVALID_VALUE

@@ -350,11 +350,11 @@ namespace TValue6Engine2
 
                 string desc;
                 TVConstants.TVCustomEventBaseType baseType;
-                bool isAmortized;
-                bool isTerminal;
-                int flags;
+                bool isInAmortSchedule;
+                bool isEditable;
+                int groupID;
 
-                MarshalManager.CFM_CustomEvent_Get(DocumentHandle, eventID, out desc, out baseType, out isAmortized, out isTerminal, out flags);
+                MarshalManager.CFM_CustomEvent_Get(DocumentHandle, eventID, out desc, out baseType, out isInAmortSchedule, out isEditable, out groupID);
 
                 if ((int)eventType != (int)baseType)
                 {
@@ -366,9 +366,9 @@ namespace TValue6Engine2
                     {
                         if (lineNumber != 1)
                         {
-                            int flags2;
-                            MarshalManager.CFM_CustomEvent_Get(DocumentHandle, eventID, out desc, out baseType, out isAmortized, out isTerminal, out flags2);
-                            if (flags2 != flags)
+                            int groupID2;
+                            MarshalManager.CFM_CustomEvent_Get(DocumentHandle, eventID, out desc, out baseType, out isInAmortSchedule, out isEditable, out groupID2);
+                            if (groupID2 != groupID)
                             {
                                 returnValue = 182;
                             }

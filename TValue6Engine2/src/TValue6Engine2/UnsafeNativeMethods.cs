@@ -395,7 +395,7 @@ namespace TValue6Engine2
         internal static extern int Unmanaged_CFM_SetSeriesData(int cfmHandle, double data1, double data2, double data3);
 
         [DllImport(dllPath, CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Ansi, EntryPoint = "CFM_SetUserEvents")]
-        internal static extern int Unmanaged_CFM_SetSeriesData(int cfmHandle, [MarshalAs(UnmanagedType.LPStr)] StringBuilder pUsrLoan,
+        internal static extern int Unmanaged_CFM_SetUserEvents(int cfmHandle, [MarshalAs(UnmanagedType.LPStr)] StringBuilder pUsrLoan,
                                                                [MarshalAs(UnmanagedType.LPStr)] StringBuilder pUsrPmnt,
                                                                [MarshalAs(UnmanagedType.LPStr)] StringBuilder pUsrDep,
                                                                [MarshalAs(UnmanagedType.LPStr)] StringBuilder pUsrWith);
