@@ -44,7 +44,7 @@ namespace TValue6Engine2
 
             string[] split = value.ToString(CultureInfo.InvariantCulture).Split(new Char[] { '.' });
 
-            int maxDigits = 14 - split[0].Length;
+            int maxDigits = Global.SIGNIFICANT_DIGITS - split[0].Length;
 
             if (numDigits > maxDigits) //maxDigits can be <0
             {
@@ -53,7 +53,7 @@ namespace TValue6Engine2
 
             double truncatedValue = 0.0;
 
-            if (value >= 1E100)
+            if (value >= TVConstants.UNKNOWN)
             {
                 return value;
             }

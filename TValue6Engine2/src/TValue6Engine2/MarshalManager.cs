@@ -188,7 +188,7 @@ internal class MarshalManager
     public static int Doc_Delete(int documentHandle)
     {
         int result = UnsafeNativeMethods.Unmanaged_Doc_Delete(documentHandle);
-        if (result == 2)
+        if (result == (int)TVError.TVS_ERR_BAD_HANDLE)
         {
             return result;
         }
@@ -987,7 +987,7 @@ internal class MarshalManager
     internal static int Report_Set_DateRange(int cfm_handle, bool isShowFullReport, ref DateTime ReportStartDate,
         ref DateTime ReportEndDate)
     {
-        int fullReport = (isShowFullReport) ? 1 : 0;
+        int fullReport = (isShowFullReport) ? TVConstant.TRUE : TVConstant.FALSE;
         TVSDate tmpStartDate = Conversion.DateTime_To_TVSDate(ReportStartDate);
         TVSDate tmpEndDate = Conversion.DateTime_To_TVSDate(ReportEndDate);
         int result = UnsafeNativeMethods.Unmanaged_Report_Set_DateRange(cfm_handle, ref fullReport, ref tmpStartDate, ref tmpEndDate);
@@ -1095,7 +1095,7 @@ internal class MarshalManager
 
     public static int Import(int documentHandle, int fileType, string jsonText)
     {
-        if (20 == fileType)
+        if (TVConstants.TYPE_JSON == fileType)
         {
             var sb = new StringBuilder(jsonText);
             int textLength = jsonText.Length;
@@ -1111,9 +1111,9 @@ internal class MarshalManager
 
     public static int Export(int documentHandle, int fileType, out string jsonText, out int bufferSize)
     {
-        if (20 == fileType)
+        if (TVConstants.TYPE_JSON == fileType)
         {
-            var buffer = new StringBuilder(100000);
+            var buffer = new StringBuilder(TVConstants.TYPE_JSON_MAX);
             bufferSize = 0;
             int result = UnsafeNativeMethods.Unmanaged_JSON_Export(documentHandle, buffer, ref bufferSize);
 
@@ -1126,8 +1126,8 @@ internal class MarshalManager
 
     public static int ErrorString(int documentHandle, out string errorString)
     {
-        var error = new StringBuilder(8000);
-        int result = UnsafeNativeMethods.Unmanaged_ErrorString(documentHandle, error, 8000);
+        var error = new StringBuilder(TVConstants.MAX_MESSAGE);
+        int result = UnsafeNativeMethods.Unmanaged_ErrorString(documentHandle, error, TVConstants.MAX_MESSAGE);
         errorString = error.ToString();
         CheckRetVal("ErrorString", result);
         return result;

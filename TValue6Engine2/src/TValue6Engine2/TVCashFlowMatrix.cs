@@ -334,7 +334,7 @@ namespace TValue6Engine2
 
             if (eventType == TVConstants.TVEventType.RateChange)
             {
-                eventID = 5;
+                eventID = (int)TVConstants.TVEventType.RateChange;
             }
 
             if ((eventType == TVConstants.TVEventType.RateChange) ||
@@ -358,7 +358,7 @@ namespace TValue6Engine2
 
                 if ((int)eventType != (int)baseType)
                 {
-                    returnValue = 180;
+                    returnValue = (int)Enums.TVError.TVS_ERR_CE_BAD_INDEX;
                 }
                 else
                 {
@@ -370,7 +370,7 @@ namespace TValue6Engine2
                             MarshalManager.CFM_CustomEvent_Get(DocumentHandle, eventID, out desc, out baseType, out isInAmortSchedule, out isEditable, out groupID2);
                             if (groupID2 != groupID)
                             {
-                                returnValue = 182;
+                                returnValue = (int)Enums.TVError.TVS_ERR_CE_BAD_GROUP;
                             }
                         }
                     }
@@ -378,7 +378,7 @@ namespace TValue6Engine2
             }
             else
             {
-                returnValue = 183;
+                returnValue = (int)Enums.TVError.TVS_ERR_CE_BAD_TYPE;
             }
 
             if (returnValue == 0)

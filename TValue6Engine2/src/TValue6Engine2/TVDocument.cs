@@ -298,7 +298,7 @@ namespace TValue6Engine2
         {
             int returnValue = MarshalManager.CFM_ComputeAPR(DocumentHandle, out apr, out loans, out pmts, out fc, out isAprUndefined);
 
-            if (returnValue == 18 && isAprUndefined)
+            if (returnValue == (int)TVConstants.TVError.TVS_ERR_APR_OUT_OF_RANGE && isAprUndefined)
             {
                 // Undefined is acceptable. (Transaction is not covered by Regulation Z.)
                 return;
@@ -699,7 +699,7 @@ namespace TValue6Engine2
             {
                 int returnValue = MarshalManager.CFM_CustomEvent_Delete(_tvDocument.DocumentHandle, eventID);
 
-                if (returnValue == 188)
+                if (returnValue == (int)TVConstants.TVError.TVS_ERR_CE_NOT_DELETABLE)
                 {
                     throw new Exception(String.Format("CustomEvent.Delete failed. EventID cannot be deleted. EventID={0}", eventID));
                 }
@@ -806,7 +806,7 @@ namespace TValue6Engine2
             {
                 int returnValue = MarshalManager.CFM_CustomEventGroup_Delete(_tvDocument.DocumentHandle, groupID);
 
-                if (returnValue == 188)
+                if (returnValue == (int)TVConstants.TVError.TVS_ERR_CE_NOT_DELETABLE)
                 {
                     throw new Exception(String.Format("CustomEvent.Delete failed. GroupID cannot be deleted. EventID={0}", groupID));
                 }
