@@ -684,9 +684,7 @@ namespace TValue6Engine2
 
         public string GetBuildDateTime()
         {
-            string buildDateTime = MarshalManager.GetBuildDateTime();
-
-            return buildDateTime;
+            return MarshalManager.GetBuildDateTime();
         }
     }
 }

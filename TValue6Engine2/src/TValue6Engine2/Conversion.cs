@@ -12,9 +12,7 @@ namespace TValue6Engine2
 
             MarshalManager.Date_MDY(ref dt, out month, out day, out year);
 
-            DateTime myDate = new DateTime(year, month, day);
-
-            return myDate;
+            return new DateTime(year, month, day);
         }
 
         public static TypeDefinitions.TVSDate DateTime_To_TVSDate(DateTime date)
@@ -60,7 +58,7 @@ namespace TValue6Engine2
 
             if (numDigits == 0)
             {
-                return truncatedValue = Math.Truncate(Math.Round(value, MidpointRounding.AwayFromZero));
+                return Math.Truncate(Math.Round(value, MidpointRounding.AwayFromZero));
             }
 
             if (numDigits >= -4 && numDigits <= 15)

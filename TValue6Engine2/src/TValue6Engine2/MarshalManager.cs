@@ -1148,8 +1148,7 @@ internal class MarshalManager
         var tmp = (TVError)retVal;
         string error = Enum.GetName(tmp.GetType(), tmp);
         string strVal = (error != null) ? error : "Undefined Error";
-        string strMessage = String.Format("{0} [{1} {2}]", strVal, callingMethodName, retVal);
-        return strMessage;
+        return String.Format("{0} [{1} {2}]", strVal, callingMethodName, retVal);
     }
 
     private static void CheckRetVal(string callingMethod, int retVal)

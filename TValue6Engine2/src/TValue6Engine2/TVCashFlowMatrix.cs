@@ -33,8 +33,7 @@ namespace TValue6Engine2
             {
                 int size;
                 MarshalManager.CFM_GetSize(DocumentHandle, out size);
-                size = size - 1;
-                return size;
+                return size - 1;
             }
         }
 
@@ -60,11 +59,9 @@ namespace TValue6Engine2
 
         public void AddLine()
         {
-            int tvdate;
             bool isNewLineAllowed = true;
 
-            tvdate = NumberOfLines;
-            MarshalManager.CFM_SetLine(DocumentHandle, tvdate + 1, isNewLineAllowed);
+            MarshalManager.CFM_SetLine(DocumentHandle, NumberOfLines + 1, isNewLineAllowed);
             return;
         }
 
@@ -137,8 +134,7 @@ namespace TValue6Engine2
         public bool ApplyRoundingAmount(TVConstants.TVRoundingType roundingType, short specificLine, TVConstants.TVSpecificLineAdjust whereToApply)
         {
             RoundingType = roundingType;
-            bool ret = MarshalManager.CFM_ApplyRoundingAmount(DocumentHandle, (short)roundingType, specificLine, (short)whereToApply);
-            return ret;
+            return MarshalManager.CFM_ApplyRoundingAmount(DocumentHandle, (short)roundingType, specificLine, (short)whereToApply);
         }
 
         /// <summary>
@@ -577,8 +573,7 @@ namespace TValue6Engine2
         public void SetSpecialSeries(int lineNumber, int specialSeriesType)
         {
             SetLineNumber(lineNumber);
-            Enums.TVSpecialSeriesType newSpecialSeries = (Enums.TVSpecialSeriesType)specialSeriesType;
-            MarshalManager.CFM_SetSeries(DocumentHandle, newSpecialSeries);
+            MarshalManager.CFM_SetSeries(DocumentHandle, (Enums.TVSpecialSeriesType)specialSeriesType);
         }
 
         public void GetSpecialSeriesData(int lineNumber, out double data1, out double data2, out double data3)
@@ -770,12 +765,12 @@ namespace TValue6Engine2
 
         private static uint ShiftRight(uint z_value, int z_shift, int bitmasksize)
         {
-            return ((uint)(z_value >> z_shift | z_value << (bitmasksize - z_shift))) & 0x0000ffff;
+            return (z_value >> z_shift | z_value << (bitmasksize - z_shift)) & 0x0000ffff;
         }
 
         private static uint ShiftLeft(uint z_value, int z_shift, int bitmasksize)
         {
-            return ((uint)(z_value << z_shift | z_value >> (bitmasksize - z_shift))) & 0x0000ffff;
+            return (z_value << z_shift | z_value >> (bitmasksize - z_shift)) & 0x0000ffff;
         }
 
         public int GetPrepaidInterestDays(DateTime dt)

@@ -329,8 +329,6 @@ namespace TValue6Engine2
             {
                 throw new Exception(String.Format("ExpandThisLine failed. returnValue={0}", returnValue));
             }
-
-            int numberOfLines = CashFlowMatrix.NumberOfLines;
         }
 
         /// <summary>
@@ -343,8 +341,6 @@ namespace TValue6Engine2
             {
                 throw new Exception(String.Format("ExpandAllLines failed. returnValue={0}", returnValue));
             }
-
-            int numberOfLines = CashFlowMatrix.NumberOfLines;
         }
 
         /// <summary>
@@ -357,8 +353,6 @@ namespace TValue6Engine2
             {
                 throw new Exception(String.Format("CompressThisLine failed. returnValue={0}", returnValue));
             }
-
-            int numberOfLines = CashFlowMatrix.NumberOfLines;
         }
 
         /// <summary>
@@ -372,8 +366,6 @@ namespace TValue6Engine2
             {
                 throw new Exception(String.Format("CompressAllLines failed. returnValue={0}", returnValue));
             }
-
-            int numberOfLines = CashFlowMatrix.NumberOfLines;
         }
 
         /// <summary>
@@ -386,8 +378,6 @@ namespace TValue6Engine2
             {
                 throw new Exception(String.Format("SortMergeAllLines failed. returnValue={0}", returnValue));
             }
-
-            int numberOfLines = CashFlowMatrix.NumberOfLines;
         }
 
         /// <summary>
@@ -401,8 +391,6 @@ namespace TValue6Engine2
             {
                 throw new Exception(String.Format("SortByStartDatesOnly failed. returnValue={0}", returnValue));
             }
-
-            int numberOfLines = CashFlowMatrix.NumberOfLines;
         }
         #endregion Original ExpandAllLines... lines.
 

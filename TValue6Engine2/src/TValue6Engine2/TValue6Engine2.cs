@@ -22,8 +22,7 @@ namespace TValue6Engine2
         public void Version(out int major, out int minor, out int revision, out int build)
         {
             int versionCombined = MarshalManager.TVSVersion(0);
-            int majorT = (int)(versionCombined & 0xff000000);
-            major = majorT >> 24;
+            major = (int)(versionCombined & 0xff000000) >> 24;
             minor = (versionCombined & 0x00f00000) >> 20;
             revision = (versionCombined & 0x000f0000) >> 16;
             build = (versionCombined & 0x0000ffff);
