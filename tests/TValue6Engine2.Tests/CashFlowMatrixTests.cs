@@ -6,7 +6,7 @@ namespace TValue6Engine2.Tests
     public class CashFlowMatrixTests
     {
         [Fact]
-        public void L3_LinesAndLineFields()
+        public void LinesAndLineFields()
         {
             var ws = new TVWorkspace(1);
             var doc = new TVDocument(ws);
@@ -65,7 +65,7 @@ namespace TValue6Engine2.Tests
         }
 
         [Fact]
-        public void L4_InterestRateOfLine0()
+        public void InterestRateOfLine0()
         {
             var ws = new TVWorkspace(1);
             var doc = new TVDocument(ws);

@@ -20,7 +20,7 @@ namespace TValue6Engine2.Tests
         }
 
         [Fact]
-        public void L14_NumbersEnumStringPairsAndTypeConverter()
+        public void NumbersEnumStringPairsAndTypeConverter()
         {
             Assert.Equal(1.234, Conversion.TruncateDouble(1.23456789, 3));
             Assert.Equal(3.0, Conversion.TruncateDouble(2.5, 0));
@@ -63,7 +63,7 @@ namespace TValue6Engine2.Tests
         }
 
         [Fact]
-        public void L12_EventGroupListReadsDefaultGroupsAndWriteThrows()
+        public void EventGroupListReadsDefaultGroupsAndWriteThrows()
         {
             var groups = TVEventGroupList.Read();
 

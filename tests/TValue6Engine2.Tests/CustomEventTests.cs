@@ -6,7 +6,7 @@ namespace TValue6Engine2.Tests
     public class CustomEventTests
     {
         [Fact]
-        public void L9_GroupsAndEventsAddGetUpdateDeleteList()
+        public void GroupsAndEventsAddGetUpdateDeleteList()
         {
             var ws = new TVWorkspace(1);
             var doc = new TVDocument(ws);

@@ -6,7 +6,7 @@ namespace TValue6Engine2.Tests
     public class DateTests
     {
         [Fact]
-        public void L11_CreateAndConvertBack()
+        public void CreateAndConvertBack()
         {
             foreach (DateTime date in new[] { new DateTime(2024, 2, 29), new DateTime(1600, 1, 1) })
             {

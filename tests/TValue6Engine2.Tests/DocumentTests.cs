@@ -5,7 +5,7 @@ namespace TValue6Engine2.Tests
     public class DocumentTests
     {
         [Fact]
-        public void L2_DocumentSettingsReadBack()
+        public void DocumentSettingsReadBack()
         {
             var ws = new TVWorkspace(1);
             var doc = new TVDocument(ws);

@@ -5,7 +5,7 @@ namespace TValue6Engine2.Tests
     public class TagTests
     {
         [Fact]
-        public void L10_DocumentAndWorkspaceTags()
+        public void DocumentAndWorkspaceTags()
         {
             var ws = new TVWorkspace(1);
             var doc = new TVDocument(ws);

@@ -7,7 +7,7 @@ namespace TValue6Engine2.Tests
     public class WorkspaceTests
     {
         [Fact]
-        public void L1_WorkspaceConfigLogVersionAndCustomerId()
+        public void WorkspaceConfigLogVersionAndCustomerId()
         {
             string folder = Path.GetDirectoryName(typeof(TVWorkspace).Assembly.Location);
             string config = Path.Combine(folder, "TValueEngine.config");
@@ -38,7 +38,7 @@ namespace TValue6Engine2.Tests
         }
 
         [Fact]
-        public void L15_EngineVersion()
+        public void EngineVersion()
         {
             var engine = new TValue6Engine2();
             engine.Version(out int major, out int minor, out int revision, out int build);
@@ -48,7 +48,7 @@ namespace TValue6Engine2.Tests
         }
 
         [Fact]
-        public void L16_ExpirationDateRefusedWithoutLicence()
+        public void ExpirationDateRefusedWithoutLicence()
         {
             var ws = new TVWorkspace(1);
             var doc = new TVDocument(ws);

@@ -105,7 +105,7 @@ namespace TValue6Engine2
         }
 
 
-        #region Original Property Methods.
+        #region Property Methods.
 
         /// <summary>
         /// GetLabel - Get the user-defined label for the loan.
@@ -315,9 +315,9 @@ namespace TValue6Engine2
             }
         }
 
-        #endregion Original Property Methods.
+        #endregion Property Methods.
 
-        #region Original ExpandAllLines... lines.
+        #region ExpandAllLines... lines.
 
         /// <summary>
         /// Expand a line.
@@ -392,9 +392,9 @@ namespace TValue6Engine2
                 throw new Exception(String.Format("SortByStartDatesOnly failed. returnValue={0}", returnValue));
             }
         }
-        #endregion Original ExpandAllLines... lines.
+        #endregion ExpandAllLines... lines.
 
-        #region Original File operations.
+        #region File operations.
         public void FileLoad(string fname, out int fileVersion)
         {
             int returnValue = MarshalManager.TVDocument_File_Load(DocumentHandle, fname, out fileVersion);
@@ -413,7 +413,7 @@ namespace TValue6Engine2
                 throw new Exception(String.Format("FileSave failed. Error={0}", returnValue));
             }
         }
-        #endregion Original File operations.
+        #endregion File operations.
 
         #region Test Property Functions.
 
